@@ -67,6 +67,7 @@ class Session
     Database database;
     SqliteConnection db;
     long transactionId;
+    static long lastTransactionId;
     public Task Task;
 
     public Session(TcpClient client, int spid)
@@ -278,26 +279,27 @@ class Session
     {
         SkipHeaders(r);
         int request = r.ReadUInt16();
-        var descriptor = BitConverter.GetBytes(transactionId);
         var noValue = new byte[] { 0 };
-        var value = new byte[] { 8 }.Concat(descriptor).ToArray();
         switch (request)
         {
             case 5:
-                Run("BEGIN");
-                transactionId = Interlocked.Increment(ref nextTransactionId);
-                EnvChange(w, 8, new byte[] { 8 }.Concat(BitConverter.GetBytes(transactionId)).ToArray(), noValue);
+                RunStatement("BEGIN");
+                transactionId = Interlocked.Increment(ref lastTransactionId);
+                EnvChange(w, 8, Descriptor(), noValue);
                 break;
-            case 7: Run("COMMIT"); EnvChange(w, 9, noValue, value); break;
-            case 8: Run("ROLLBACK"); EnvChange(w, 10, noValue, value); break;
+            case 7: RunStatement("COMMIT"); EnvChange(w, 9, noValue, Descriptor()); break;
+            case 8: RunStatement("ROLLBACK"); EnvChange(w, 10, noValue, Descriptor()); break;
             default: throw new InvalidDataException("Unsupported transaction request " + request);
         }
         Done(w, 0, 0);
     }
 
-    static long nextTransactionId;
+    byte[] Descriptor()
+    {
+        return new byte[] { 8 }.Concat(BitConverter.GetBytes(transactionId)).ToArray();
+    }
 
-    void Run(string sql)
+    void RunStatement(string sql)
     {
         using var cmd = db.CreateCommand();
         cmd.CommandText = sql;
