@@ -89,7 +89,13 @@ class Session
                 switch (type)
                 {
                     case 0x12: PreLogin(w); break;
-                    case 0x10: if (!Login(r, w)) { Send(w); return; } break;
+                    case 0x10:
+                        // The login answer goes out in the old packet size; the new one holds from then on.
+                        int newPacketSize = Login(r, w);
+                        Send(w);
+                        if (newPacketSize == 0) return;
+                        packetSize = newPacketSize;
+                        continue;
                     case 0x01: SkipHeaders(r); Execute(w, Encoding.Unicode.GetString(r.ReadBytes(payload.Length)), new()); break;
                     case 0x03: Rpc(r, w); break;
                     case 0x0E: TransactionRequest(r, w); break;
@@ -137,7 +143,6 @@ class Session
     {
         var data = ((MemoryStream)w.BaseStream).ToArray();
         int offset = 0;
-        if (data.Length == 0) return; // the login answer has gone already, in the old packet size
         do
         {
             int n = Math.Min(packetSize - 8, data.Length - offset);
@@ -172,7 +177,8 @@ class Session
         foreach (var v in values) w.Write(v);
     }
 
-    bool Login(BinaryReader r, BinaryWriter w)
+    /// <summary>Answers a LOGIN7; gives the packet size that the client asked for, or 0 when the login is refused.</summary>
+    int Login(BinaryReader r, BinaryWriter w)
     {
         r.BaseStream.Position = 8;
         int requestedPacketSize = r.ReadInt32();
@@ -189,7 +195,7 @@ class Session
                 Error(w, 924, $"Database '{name}' is already open and can only have one user at a time.");
                 Done(w, 0x02, 0);
                 database = null;
-                return false;
+                return 0;
             }
             if (database.SingleUser != null) database.SingleUser = this;
             database.Sessions.Add(this);
@@ -206,10 +212,7 @@ class Session
         Token(w, 0xAD, ack);
         EnvChange(w, 4, BVarChar(requestedPacketSize.ToString()), BVarChar("4096"));
         Done(w, 0, 0);
-        Send(w);
-        w.BaseStream.SetLength(0);
-        packetSize = requestedPacketSize;
-        return true;
+        return requestedPacketSize;
     }
 
     void Rpc(BinaryReader r, BinaryWriter w)
