@@ -24,7 +24,7 @@ namespace UpdateHost
             switch (args.Length > 0 ? args[0] : "")
             {
                 case "palette":
-                    foreach (Type type in typeof(DbAppUpdateActions.OpenSqlConnection).Assembly.GetTypes().Where(t => typeof(UpdateAction).IsAssignableFrom(t)))
+                    foreach (Type type in ActionTypes)
                     {
                         var item = CreateFromAttribute<ActionPaletteItemAttribute, ActionPaletteItem>(type, a => a.TypeName);
                         Console.WriteLine("{0} | {1} | {2} | {3}x{4}", item.Category, item.DisplayName, item.Description, item.Image.Width, item.Image.Height);
@@ -41,6 +41,12 @@ namespace UpdateHost
                     Console.Error.WriteLine("usage: UpdateHost palette | build <project.xml> <build folder> | edit <project.xml> <n> | run <build folder> [Name=Value ...]");
                     return 2;
             }
+        }
+
+        /// <summary>Every action type in the actions assembly.</summary>
+        public static IEnumerable<Type> ActionTypes
+        {
+            get { return typeof(DbAppUpdateActions.OpenSqlConnection).Assembly.GetTypes().Where(t => typeof(UpdateAction).IsAssignableFrom(t)); }
         }
 
         /// <summary>Creates the designer type that an action's attribute names.</summary>

@@ -24,11 +24,6 @@ namespace DbAppUpdateActions.Tests
             mContext = new BuildContext(mBuild, new BuildLog(TextWriter.Null));
         }
 
-        private static Type[] ActionTypes
-        {
-            get { return typeof(OpenSqlConnection).Assembly.GetTypes().Where(t => typeof(UpdateAction).IsAssignableFrom(t)).ToArray(); }
-        }
-
         /// <summary>Stands in for the designer's editor service and keeps the control it is asked to show.</summary>
         private class EditorService : IServiceProvider, IWindowsFormsActionEditorService
         {
@@ -53,7 +48,7 @@ namespace DbAppUpdateActions.Tests
         [Fact]
         public void PaletteHasAnItemForEachOfTheTenActions()
         {
-            var items = ActionTypes.Select(t => Host.CreateFromAttribute<ActionPaletteItemAttribute, ActionPaletteItem>(t, a => a.TypeName)).ToList();
+            var items = Host.ActionTypes.Select(t => Host.CreateFromAttribute<ActionPaletteItemAttribute, ActionPaletteItem>(t, a => a.TypeName)).ToList();
 
             Assert.Equal(10, items.Select(i => i.DisplayName).Distinct().Count());
             Assert.All(items, i =>
@@ -67,7 +62,7 @@ namespace DbAppUpdateActions.Tests
         [Fact]
         public void EachBuilderReportsAnErrorForEachEmptySetting()
         {
-            var counts = ActionTypes.ToDictionary(t => t.Name, t =>
+            var counts = Host.ActionTypes.ToDictionary(t => t.Name, t =>
             {
                 ActionBuilder builder = Host.AttachBuilder((UpdateAction)Activator.CreateInstance(t), "");
                 builder.ValidateAction();
