@@ -45,9 +45,7 @@ namespace DbAppUpdateActions
         {
             OnProgressChanged(new UpdateProgressChangedEventArgs(0, "Rolling back database changes"));
             context.Log.WriteLine("Rolling back client update db transaction.");
-            // This lookup is not expanded, unlike the Add in Execute, so the two only agree when
-            // the name has nothing to expand.
-            SqlTransaction tr = (SqlTransaction)context.SharedProperties[mTransactionKeyName];
+            SqlTransaction tr = (SqlTransaction)context.SharedProperties[context.ExpandSharedProperties(mTransactionKeyName)];
             tr.Rollback();
         }
     }

@@ -46,10 +46,8 @@ namespace DbAppUpdateActions
 
         public override void RollbackExecute(UpdateContext context)
         {
-            // Looks the key up without expansion, so with a name that expands differently the
-            // lookup finds nothing and the connection stays open. The as-cast leaves conn null
-            // when nothing usable is stored, so disposing is skipped.
-            SqlConnection conn = context.SharedProperties[mSharedPropertyName] as SqlConnection;
+            // The as-cast leaves conn null when nothing usable is stored, so disposing is skipped.
+            SqlConnection conn = context.SharedProperties[context.ExpandSharedProperties(mSharedPropertyName)] as SqlConnection;
             if (conn != null)
                 conn.Dispose();
         }

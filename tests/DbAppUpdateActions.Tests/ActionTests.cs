@@ -80,7 +80,9 @@ namespace DbAppUpdateActions.Tests
         [Fact]
         public void OpenSqlConnectionSharesAnOpenConnectionAndItsRollbackDisposesIt()
         {
+            mContext.SharedProperties["Env"] = "n";
             OpenSqlConnection open = Open();
+            open.SharedPropertyName = "Con$Env$";
             open.Execute(mContext);
             SqlConnection conn = Connection;
             Assert.Equal(ConnectionState.Open, conn.State);
@@ -93,7 +95,9 @@ namespace DbAppUpdateActions.Tests
         [Fact]
         public void FailingBatchThrowsAndCreateSqlTransactionRollbackLeavesNothingBehind()
         {
+            mContext.SharedProperties["Env"] = "x";
             CreateSqlTransaction begin = Begin();
+            begin.TransactionKeyName = "T$Env$";
             Execute(Open(), begin);
             RunSqlFile script = Script("CREATE TABLE C (X int)\nGO\nINSERT INTO C VALUES (1)\nGO\nNOT SQL\nGO\nCREATE TABLE D (X int)");
 
