@@ -62,25 +62,25 @@ namespace DbAppUpdateActions.Designer
 				// The action is pointed at the relative folder inside the build output where the
 				// files are copied below.
 				Action.ClientUpdateBuildFolder = "ClientUpdate";
-				context.Log.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
+				if(context.Log != null) context.Log.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
 					"Copying {0}\\Director.Xml to build folder",sourcePath));
 				string destinationDirectory = Path.Combine(context.BuildDirectory,"ClientUpdate");
 				// CreateDirectory does nothing when the folder already exists.
 				Directory.CreateDirectory(destinationDirectory);
-				File.Copy(Path.Combine(sourcePath,"Director.Xml"),Path.Combine(destinationDirectory,"Director.Xml"));
+				File.Copy(Path.Combine(sourcePath,"Director.Xml"),Path.Combine(destinationDirectory,"Director.Xml"),true);
 				if(Action.AddHighestVersion)
 				{
 					// Read from the source copy before the zip name is formed. If no qualifying
 					// version is found, this is empty and the zip name becomes ".zip".
 					Action.UpdateVersion = getHighestVersion(Path.Combine(sourcePath,"Director.Xml"));
 				}
-				context.Log.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
+				if(context.Log != null) context.Log.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
 					"Copying {0}\\{1}.zip to build folder",sourcePath,Action.UpdateVersion));
 
 				File.Copy(Path.Combine(sourcePath,string.Format(System.Globalization.CultureInfo.InvariantCulture,
 					"{0}.zip",Action.UpdateVersion)),Path.Combine(destinationDirectory, 
 						 string.Format(System.Globalization.CultureInfo.InvariantCulture,
-						"{0}.zip",Action.UpdateVersion)));
+						"{0}.zip",Action.UpdateVersion)),true);
 			}
 			catch(Exception)
 			{
@@ -89,7 +89,7 @@ namespace DbAppUpdateActions.Designer
 				CleanupAfterBuild(context);
 				throw;
 			}
-			context.Log.Unindent();
+			if(context.Log != null) context.Log.Unindent();
 		}
 		public override void CleanupAfterBuild(Kjs.AppLife.Update.Engine.Core.Design.BuildContext context)
 		{

@@ -86,6 +86,9 @@ namespace DbAppUpdateActions.Designer
 		private void chkAddHighestVersion_CheckedChanged(object sender, EventArgs e)
 		{
 			this.txtUpdateVersion.Enabled = !((CheckBox)sender).Checked;
+			// Setting Builder ticks the box to the stored value, which keeps the stored version.
+			if (Builder.Action.AddHighestVersion == chkAddHighestVersion.Checked)
+				return;
 			// Fills the version box with the found version whether the box is ticked or unticked;
 			// that text change then writes UpdateVersion back.
 			this.txtUpdateVersion.Text = this.Builder.getHighestVersion(null);

@@ -62,7 +62,7 @@ namespace DbAppUpdateActions.Designer
 				// A random name keeps two scripts with the same file name from colliding in the
 				// build folder.
 				Action.SqlScript = Path.GetRandomFileName();
-				context.Log.WriteLine(string.Format("Copying {0} to build folder.",sourcePath));
+				if(context.Log != null) context.Log.WriteLine(string.Format("Copying {0} to build folder.",sourcePath));
 				File.Copy(sourcePath,Path.Combine(context.BuildDirectory,Action.SqlScript));
 			}
 			catch(Exception)
@@ -72,7 +72,7 @@ namespace DbAppUpdateActions.Designer
 				CleanupAfterBuild(context);
 				throw;
 			}
-			context.Log.Unindent();
+			if(context.Log != null) context.Log.Unindent();
 		}
 		public override void CleanupAfterBuild(Kjs.AppLife.Update.Engine.Core.Design.BuildContext context)
 		{

@@ -99,6 +99,9 @@ namespace DbAppUpdateActions.Tests
             builder.Invalidate();
             Assert.Equal(source, action.ClientUpdateBuildFolder);
             Assert.Equal("Add client update version '2.0.0.0'.", builder.DisplayText);
+
+            builder.PrepareForBuild(new BuildContext(mBuild, null));
+            Assert.Equal("ClientUpdate", action.ClientUpdateBuildFolder);
         }
 
         [Fact]
@@ -139,6 +142,9 @@ namespace DbAppUpdateActions.Tests
 
             builder.CleanupAfterBuild(mContext);
             Assert.Equal(Schema, action.SqlScript);
+
+            builder.PrepareForBuild(new BuildContext(mBuild, null));
+            Assert.True(File.Exists(Path.Combine(mBuild, action.SqlScript)));
         }
 
         [Fact]
