@@ -7,7 +7,7 @@ namespace DbAppUpdateActions
 {
     /// <summary>
     /// Begins a transaction on a shared open connection and stores it under an expanded key.
-    /// Rollback undoes all work enlisted in it.
+    /// Rollback undoes all work enlisted in it, unless it was committed.
     /// </summary>
     [ActionBuilder("DbAppUpdateActions.Designer.CreateSqlTransactionBuilder, DbAppUpdateActions.Designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=b0e3a21c13e62afb")]
     [ActionPaletteItem("DbAppUpdateActions.Designer.CreateSqlTransactionPaletteItem, DbAppUpdateActions.Designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=b0e3a21c13e62afb")]
@@ -46,7 +46,10 @@ namespace DbAppUpdateActions
             OnProgressChanged(new UpdateProgressChangedEventArgs(0, "Rolling back database changes"));
             context.Log.WriteLine("Rolling back client update db transaction.");
             SqlTransaction tr = (SqlTransaction)context.SharedProperties[context.ExpandSharedProperties(mTransactionKeyName)];
-            tr.Rollback();
+            // Once committed, the transaction has completed and its Connection is null: there is
+            // nothing left to undo.
+            if (tr.Connection != null)
+                tr.Rollback();
         }
     }
 }

@@ -172,11 +172,13 @@ namespace DbAppUpdateActions.Tests
         [Fact]
         public void CommitSqlTransactionMakesTheWorkLastingAndEndsTheTransaction()
         {
-            Execute(Open(), Begin(), Script("CREATE TABLE G (X int)\nGO\nINSERT INTO G VALUES (7)"));
+            CreateSqlTransaction begin = Begin();
+            Execute(Open(), begin, Script("CREATE TABLE G (X int)\nGO\nINSERT INTO G VALUES (7)"));
             var tr = (SqlTransaction)mContext.SharedProperties["Tx"];
             Commit().Execute(mContext);
 
             Assert.Null(tr.Connection);
+            begin.RollbackExecute(mContext);
             Connection.Close();
             Assert.Equal(7, Scalar("SELECT X FROM G"));
         }
