@@ -24,7 +24,7 @@ namespace DbAppUpdateActions.Tests
         {
             mSql = sql;
             Directory.CreateDirectory(Path.Combine(mPackage, "ClientUpdate"));
-            File.Copy(Path.Combine(Root, "002_DbAppUpdateActions", "Schema.sql"), Path.Combine(mPackage, "Schema.sql"));
+            File.Copy(Path.Combine(Root, "DbAppUpdateActions", "Schema.sql"), Path.Combine(mPackage, "Schema.sql"));
             mContext = new UpdateContext(mPackage, TextWriter.Null);
         }
 

@@ -14,7 +14,7 @@ namespace DbAppUpdateActions.Tests
     public class DesignerTests
     {
         private static readonly string Sample = Path.Combine(ActionTests.Root, "examples", "UpdateHost", "sample");
-        private static readonly string Schema = Path.Combine(ActionTests.Root, "002_DbAppUpdateActions", "Schema.sql");
+        private static readonly string Schema = Path.Combine(ActionTests.Root, "DbAppUpdateActions", "Schema.sql");
         private readonly string mBuild = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly BuildContext mContext;
 
