@@ -40,7 +40,7 @@ namespace DbAppUpdateActions.Designer
 			}
 		}
 
-		public override void PrepareForBuild(Kjs.AppLife.Update.Engine.Core.Design.BuildContext context)
+		public override void PrepareForBuild(BuildContext context)
 		{
 			if(context.Log != null) context.Log.Indent();
 			// Kept so cleanup can restore the user's folder after a build or a failure.
@@ -91,7 +91,7 @@ namespace DbAppUpdateActions.Designer
 			}
 			if(context.Log != null) context.Log.Unindent();
 		}
-		public override void CleanupAfterBuild(Kjs.AppLife.Update.Engine.Core.Design.BuildContext context)
+		public override void CleanupAfterBuild(BuildContext context)
 		{
 			Action.ClientUpdateBuildFolder = mOriginalClientUpdateBuildFolder;
 		}

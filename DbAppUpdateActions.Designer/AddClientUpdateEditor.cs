@@ -133,13 +133,12 @@ namespace DbAppUpdateActions.Designer
 		/// </summary>
 		private void setInitialBrowseForFolderLocation(string path)
 		{
-			string lPath;
 			if (!string.IsNullOrEmpty(path))
 			{
-				lPath = Path.GetFullPath(path);
-				if (Directory.Exists(lPath))
+				string fullPath = Path.GetFullPath(path);
+				if (Directory.Exists(fullPath))
 				{
-					this.folderBrowserDialog1.SelectedPath = lPath;
+					this.folderBrowserDialog1.SelectedPath = fullPath;
 				}
 			}
 		}

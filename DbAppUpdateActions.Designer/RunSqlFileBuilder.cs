@@ -39,7 +39,7 @@ namespace DbAppUpdateActions.Designer
 			}
 		}
 
-		public override void PrepareForBuild(Kjs.AppLife.Update.Engine.Core.Design.BuildContext context)
+		public override void PrepareForBuild(BuildContext context)
 		{
 			if(context.Log != null) context.Log.Indent();
 			// Saved before the try block so cleanup on failure can restore the user's path.
@@ -74,7 +74,7 @@ namespace DbAppUpdateActions.Designer
 			}
 			if(context.Log != null) context.Log.Unindent();
 		}
-		public override void CleanupAfterBuild(Kjs.AppLife.Update.Engine.Core.Design.BuildContext context)
+		public override void CleanupAfterBuild(BuildContext context)
 		{
 			Action.SqlScript = mOriginalSqlScript;
 		}

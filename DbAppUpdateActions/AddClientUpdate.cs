@@ -55,7 +55,7 @@ namespace DbAppUpdateActions
 
         #region Execute/Rollback overrides
 
-        public override void Execute(Kjs.AppLife.Update.Engine.Core.UpdateContext context)
+        public override void Execute(UpdateContext context)
         {
             OnProgressChanged(new UpdateProgressChangedEventArgs(0, "Posting Client Update..."));
             context.Log.WriteLine("Adding client director.xml");
@@ -77,10 +77,9 @@ namespace DbAppUpdateActions
                     dbCmd.Transaction = tr;
                     dbCmd.CommandType = CommandType.Text;
                     dbCmd.CommandText = sqlCountCmd;
-                    int count;
                     // COUNT(*) returns int, so the cast holds; a count above one means every
                     // matching row is updated.
-                    count = (int)dbCmd.ExecuteScalar();
+                    int count = (int)dbCmd.ExecuteScalar();
                     if (count > 0)
                         dbCmd.CommandText = sqlUpdateCmd;
                     else
@@ -133,12 +132,10 @@ namespace DbAppUpdateActions
                 context.Log.WriteLine(ex.ToString());
                 throw;
             }
-            return;
         }
 
-        public override void RollbackExecute(Kjs.AppLife.Update.Engine.Core.UpdateContext context)
+        public override void RollbackExecute(UpdateContext context)
         {
-            return;
         }
 
         #endregion

@@ -37,7 +37,7 @@ namespace DbAppUpdateActions
 
         #region Execute/Rollback overrides
 
-        public override void Execute(Kjs.AppLife.Update.Engine.Core.UpdateContext context)
+        public override void Execute(UpdateContext context)
         {
             string scriptPath = Path.Combine(context.UpdatePackageDirectory, mSqlScript);
             SqlTransaction tr = (SqlTransaction)context.SharedProperties[mTransactionSharedPropertyKey];
@@ -49,12 +49,10 @@ namespace DbAppUpdateActions
                     runQueryBatch(tr, scriptStream);
                 }
             }
-            return;
         }
 
-        public override void RollbackExecute(Kjs.AppLife.Update.Engine.Core.UpdateContext context)
+        public override void RollbackExecute(UpdateContext context)
         {
-            return;
         }
 
         #endregion
@@ -74,11 +72,10 @@ namespace DbAppUpdateActions
             {
                 if (line.Trim() == "GO")
                 {
-                    string s;
-                    s = sb.ToString().Trim();
-                    if (s.Length > 0)
+                    string batch = sb.ToString().Trim();
+                    if (batch.Length > 0)
                     {
-                        runQuery(transaction, s);
+                        runQuery(transaction, batch);
                     }
                     sb = new StringBuilder();
                 }
@@ -89,12 +86,11 @@ namespace DbAppUpdateActions
                 }
             }
 
-             string s1;
-             s1 = sb.ToString().Trim();
-             if (s1.Length > 0)
-             {
-                 runQuery(transaction, s1);
-             }
+            string lastBatch = sb.ToString().Trim();
+            if (lastBatch.Length > 0)
+            {
+                runQuery(transaction, lastBatch);
+            }
         }
 
         private void runQuery(SqlTransaction tr, string tSql)

@@ -36,11 +36,11 @@ namespace DbAppUpdateActions
         {
             OnProgressChanged(new UpdateProgressChangedEventArgs(0, "Updating the database version stamp..."));
             context.Log.WriteLine("Updating the database version stamp...");
-            string dt = context.ExpandSharedProperties(mVersion);
+            string version = context.ExpandSharedProperties(mVersion);
             Version v;
             try
             {
-                v = new Version(dt);
+                v = new Version(version);
             }
             catch (Exception)
             {
@@ -58,7 +58,7 @@ namespace DbAppUpdateActions
                 dCmd.CommandText = "UPDATE DBVersion SET Version = @UpdateVersion";
                 // The expanded string is stored, not the parsed Version, so its exact text is
                 // kept.
-                dCmd.Parameters.AddWithValue("@UpdateVersion", dt);
+                dCmd.Parameters.AddWithValue("@UpdateVersion", version);
                 context.Log.WriteLine("Updating db version stamp...");
                 dCmd.ExecuteNonQuery();
             }

@@ -32,12 +32,12 @@ namespace DbAppUpdateActions
             {
                 // NO_WAIT makes the statement fail at once instead of blocking. The database name
                 // is bracketed with closing brackets doubled.
-                string setConnSingleUser = string.Format("ALTER Database [{0}] SET MULTI_USER WITH NO_WAIT", conn.Database.Replace("]", "]]"));
+                string setConnMultiUser = string.Format("ALTER Database [{0}] SET MULTI_USER WITH NO_WAIT", conn.Database.Replace("]", "]]"));
                 using (SqlCommand dcmd = new SqlCommand())
                 {
                     dcmd.Connection = conn;
                     dcmd.CommandType = CommandType.Text;
-                    dcmd.CommandText = setConnSingleUser;
+                    dcmd.CommandText = setConnMultiUser;
                     dcmd.ExecuteNonQuery();
                 }
             }
