@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DbAppUpdateActions.Tests
 {
-    /// <summary>The design-time jobs: palette items and builders created from the actions' attributes, as the host does.</summary>
+    /// <summary>The design-time parts: palette items and builders created from the actions' attributes, as the host does.</summary>
     public class DesignerTests
     {
         private static readonly string Sample = Path.Combine(ActionTests.Root, "examples", "UpdateHost", "sample");
